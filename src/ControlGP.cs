@@ -40,11 +40,9 @@ public class ControlGP : MonoBehaviour {
 	public void OpenIGM () {
 
         
-        // The instance goes under parentTransform, but the scale tween below runs on the prefab
-        // asset, not on that instance.
-        Instantiate(IGMpanel,parentTransform);
-
-        IGMpanel.transform.DOScale(new Vector3(1, 1, 1), 0.2f);
+        // The instance goes under parentTransform and zooms in on unscaled time, so the freeze
+        // below does not hold it.
+        Instantiate(IGMpanel,parentTransform).transform.DOScale(new Vector3(1, 1, 1), 0.2f).SetUpdate(true);
 
         PlayerPrefs.SetString("ScreenName", "IGM");
 
@@ -84,8 +82,7 @@ public class ControlGP : MonoBehaviour {
             allRends.material.color = new Color(0.5f, 0.5f, 0.5f, 0.5f);
         }
 
-        // Freezes scaled time, so the 0.2 second scale tween above runs only if it ignores time
-        // scale.
+        // Freezes scaled time; the zoom above ignores time scale, so it still runs.
         Time.timeScale = 0;
     }
 
