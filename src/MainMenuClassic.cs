@@ -71,7 +71,8 @@ public class MainMenuClassic : MonoBehaviour {
 	}
 
 	void OnDisable(){
-		AdmobAds.instance.hideBanner ();
+		if (AdmobAds.instance != null)
+			AdmobAds.instance.hideBanner ();
 	}
 	void Update () {
 		// Only rechecked while the badge is visible, so once hidden it stays hidden until the

@@ -18,9 +18,9 @@ public class ReviveControl : MonoBehaviour
 
     IEnumerator Wait1Second()
     {
-        // The video button is hidden when no ad is ready, or once ViewedAds is 1, so each later
+        // The video button is hidden when no rewarded video is ready, or once ViewedAds is 1, so each later
         // opening of this panel keeps it hidden.
-        if (!Advertisement.IsReady())
+        if (!Advertisement.IsReady("rewardedVideo"))
         {
             GameObject.Find("ViewAdsBtn").gameObject.SetActive(false);
         }
@@ -104,8 +104,7 @@ public class ReviveControl : MonoBehaviour
                 }
                 else
                 {
-                    Object.Instantiate(Shoppanel, GameObject.Find("Canvas").transform);
-                    Shoppanel.transform.DOScale(new Vector3(1, 1, 1), 0.2f);
+                    Object.Instantiate(Shoppanel, GameObject.Find("Canvas").transform).transform.DOScale(new Vector3(1, 1, 1), 0.2f);
                     PlayerPrefs.SetString("ScreenName", "ShopRevival");
                 }
                 break;
@@ -167,8 +166,7 @@ public class ReviveControl : MonoBehaviour
                 }
                 else
                 {
-                    Object.Instantiate(Shoppanel, GameObject.Find("Canvas").transform);
-                    Shoppanel.transform.DOScale(new Vector3(1, 1, 1), 0.2f);
+                    Object.Instantiate(Shoppanel, GameObject.Find("Canvas").transform).transform.DOScale(new Vector3(1, 1, 1), 0.2f);
                     PlayerPrefs.SetString("ScreenName", "ShopRevival");
                 }
                 break;
@@ -221,8 +219,7 @@ public class ReviveControl : MonoBehaviour
                 }
                 else
                 {
-                    Object.Instantiate(Shoppanel, GameObject.Find("Canvas").transform);
-                    Shoppanel.transform.DOScale(new Vector3(1, 1, 1), 0.2f);
+                    Object.Instantiate(Shoppanel, GameObject.Find("Canvas").transform).transform.DOScale(new Vector3(1, 1, 1), 0.2f);
                     PlayerPrefs.SetString("ScreenName", "ShopRevival");
                 }
                 break;
@@ -314,6 +311,8 @@ public class ReviveControl : MonoBehaviour
         switch (result)
         {
             case ShowResult.Finished:
+                // As in RiviveMethod, time runs again before the scaled tween and Wait coroutines start.
+                Time.timeScale = 1f;
                 RiviveTransform.DOScale(new Vector3(0f, 0f, 0f), 1f).OnComplete(() =>
                 {
                     Destroy(RiviveTransform.gameObject);

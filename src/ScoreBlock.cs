@@ -17,14 +17,14 @@ public class ScoreBlock : MonoBehaviour {
         // Rises 2 units in 0.5 s and falls back, one second in all, which matches the destroy
         // delay below.
         mysequence.SetLoops(2, LoopType.Yoyo);
-        StartCoroutine(Wait1Second());
+        StartCoroutine(Wait1Second(mysequence));
     }
 
-    IEnumerator Wait1Second()
+    IEnumerator Wait1Second(Sequence sequence)
     {
         yield return new WaitForSeconds(1);
         // Destroys only the text and leaves this object in place.
         Destroy(TextTransform.gameObject);
-        mysequence.Kill();
+        sequence.Kill();
     }
 }

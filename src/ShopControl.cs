@@ -16,7 +16,9 @@ public class ShopControl : MonoBehaviour
     }
     public void CloseShop()
     {
-        // The time scale is restored first so the 0.15-second close tween can run on scaled time.
+        // The pause still pending in zoomOutShop is dropped and the time scale restored first, so
+        // the 0.15-second close tween can run on scaled time.
+        StopAllCoroutines();
         Time.timeScale = 1f;
 
         ShopTransform.DOScale(new Vector3(0f, 0f, 0f), 0.15f).OnComplete(() =>
@@ -45,6 +47,7 @@ public class ShopControl : MonoBehaviour
     /// </summary>
     public void CloseShop1()
     {
+        StopAllCoroutines();
         Time.timeScale = 1f;
         ShopTransform.DOScale(new Vector3(0f, 0f, 0f), 0.15f).OnComplete(() =>
         {

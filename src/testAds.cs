@@ -7,8 +7,8 @@ public class testAds : MonoBehaviour {
 
     public void ShowRewardedAd()
     {
-        // If no ad is ready, pressing the button does nothing.
-        if (Advertisement.IsReady())
+        // If no rewarded video is ready, pressing the button does nothing.
+        if (Advertisement.IsReady("rewardedVideo"))
         {
             ShowOptions options = new ShowOptions
             {

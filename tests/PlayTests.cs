@@ -78,6 +78,14 @@ public class PlayTests : SceneTest {
         Engine.Wait(0.15f);
         Assert.Equal("Revival", PlayerPrefs.GetString("ScreenName"));
         Assert.Null(GameObject.Find("Shop(Clone)"));
+
+        // Closed before the pause comes: the pause is dropped and the close tween ends.
+        Scenes.Click("ControlGP", "OpenShop");
+        Engine.Wait(0.15f);
+        Scenes.Click("Shop(Clone)", "CloseShop");
+        Engine.Wait(0.3f);
+        Assert.Equal(1f, Time.timeScale);
+        Assert.Null(GameObject.Find("Shop(Clone)"));
     }
 
     [Fact]
@@ -169,9 +177,14 @@ public class PlayTests : SceneTest {
         Assert.Equal((1, "FullSlot"), (PlayerPrefs.GetInt("PressAds"), Slot(70)));
         Assert.NotNull(GameObject.Find("Revive(Clone)"));
 
+        // The game is paused behind the panel; a finished video lets time run again.
+        Time.timeScale = 0;
         Advertisement.result = ShowResult.Finished;
         Scenes.Click("Revive(Clone)", "ContinueWithAds");
         Assert.Equal(("EmptySlot", 3, 1, 0, "ActionPhase"), (Slot(70), PlayerPrefs.GetInt("TotalGems"), PlayerPrefs.GetInt("ViewedAds"), PlayerPrefs.GetInt("PressAds"), PlayerPrefs.GetString("ScreenName")));
+        Engine.Wait(1f);
+        Assert.Equal("element_default", Sprite("X70"));
+        Assert.Null(GameObject.Find("Revive(Clone)"));
     }
 
     [Fact]
