@@ -18,8 +18,8 @@ public class ReviveControl : MonoBehaviour
 
     IEnumerator Wait1Second()
     {
-        // The video button is hidden when no rewarded video is ready, or once ViewedAds is 1, so each later
-        // opening of this panel keeps it hidden.
+        // The video button is hidden when no rewarded video is ready, or once ViewedAds is 1, so
+        // each later opening of this panel keeps it hidden.
         if (!Advertisement.IsReady("rewardedVideo"))
         {
             GameObject.Find("ViewAdsBtn").gameObject.SetActive(false);
@@ -311,7 +311,8 @@ public class ReviveControl : MonoBehaviour
         switch (result)
         {
             case ShowResult.Finished:
-                // As in RiviveMethod, time runs again before the scaled tween and Wait coroutines start.
+                // As in RiviveMethod, time runs again before the scaled tween and the Wait
+                // coroutines start.
                 Time.timeScale = 1f;
                 RiviveTransform.DOScale(new Vector3(0f, 0f, 0f), 1f).OnComplete(() =>
                 {
