@@ -201,11 +201,11 @@ public class MainMenuClassic : MonoBehaviour {
 		PlayerPrefs.SetInt (eventName, PlayerPrefs.GetInt (eventName) + 1);
 
 
-		string myStringMyString = eventName + "_" + PlayerPrefs.GetInt(eventName);
+		string numberedEvent = eventName + "_" + PlayerPrefs.GetInt(eventName);
 		Dictionary<string, object> eventValue = new Dictionary<string, object>();
 		eventValue["highscore"] = highscore;
-		string myString = eventName.Substring(0, eventName.Length - 3);
-		myString = myString + "leave_" + PlayerPrefs.GetInt(eventName);
+		string leaveEvent = eventName.Substring(0, eventName.Length - 3);
+		leaveEvent = leaveEvent + "leave_" + PlayerPrefs.GetInt(eventName);
 
 	}
 
@@ -215,7 +215,7 @@ public class MainMenuClassic : MonoBehaviour {
 	private void LogLeavegameEvent1(string eventName, int highscore) {
 		Dictionary<string, object> eventValue = new Dictionary<string, object>();
 		eventValue["highscore"] = highscore;
-		string myString = eventName.Substring(0, eventName.Length - 3);
-		myString = myString + "leave_" + PlayerPrefs.GetInt(eventName);
+		string leaveEvent = eventName.Substring(0, eventName.Length - 3);
+		leaveEvent = leaveEvent + "leave_" + PlayerPrefs.GetInt(eventName);
 	}
 }

@@ -394,7 +394,7 @@ public class ReviveControl : MonoBehaviour
         PlayerPrefs.SetInt(eventName, PlayerPrefs.GetInt(eventName) + 1);
 
 
-        string startEvent = eventName + "_" + PlayerPrefs.GetInt(eventName);
+        string numberedEvent = eventName + "_" + PlayerPrefs.GetInt(eventName);
         var levelState = new Dictionary<string, object>();
         levelState["highscore"] = highscore;
     }
