@@ -55,7 +55,7 @@ public class GameoverSrc : MonoBehaviour {
                 break;
         }
         // The count-up uses the Classic score whatever the mode is.
-        StartCoroutine(Wait4Second(LoadDataClassic.ClassicScore));
+        StartCoroutine(CountUpScore(LoadDataClassic.ClassicScore));
 
         ShowNextAchie();
         
@@ -147,7 +147,7 @@ public class GameoverSrc : MonoBehaviour {
     /// Counts up in steps of 10 from 0, one step per frame at most, because a 0.0001 second wait
     /// never lasts less than a frame.
     /// </summary>
-    IEnumerator Wait4Second (int score)
+    IEnumerator CountUpScore (int score)
     {
         SoundManager.instance.Play1Song(showScore);
 

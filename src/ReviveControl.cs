@@ -13,10 +13,10 @@ public class ReviveControl : MonoBehaviour
     public GameObject Shoppanel;
     private void Awake()
     {
-       StartCoroutine(Wait1Second());
+       StartCoroutine(CheckViewAdsButton());
     }
 
-    IEnumerator Wait1Second()
+    IEnumerator CheckViewAdsButton()
     {
         // The video button is hidden when no rewarded video is ready, or once ViewedAds is 1, so
         // each later opening of this panel keeps it hidden.
